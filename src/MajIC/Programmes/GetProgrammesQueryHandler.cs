@@ -1,0 +1,34 @@
+using GallaTor.Domain.Primitives;
+using Mapper = GallaTor.Mapping.IMapper;
+using GallaTor.Mapping;
+using Lordaren.InfraElevage.MajIC.DTOs;
+using Lordaren.InfraElevage.MajIC.Entities;
+using Lordaren.InfraElevage.MajIC.Queries;
+using Lordaren.InfraElevage.MajIC.Repositories;
+using MediatR;
+
+namespace Lordaren.InfraElevage.MajIC.Programmes;
+
+using Responsess = Result<IReadOnlyCollection<ProgrammeResponse>>;
+
+public record GetProgrammesQuery() : IRequest<Responsess>;
+
+/// <summary>
+/// Lists all programmes mapped to responses; an empty repository gives an empty, read-only
+/// collection rather than a failure.
+/// </summary>
+internal class GetProgrammesQueryHandler(IProgrammesRepository programmesRepository, Mapper mapper)
+    : IRequestHandler<GetProgrammesQuery, Responsess>
+{
+    private readonly IProgrammesRepository _programmes = programmesRepository;
+    private readonly Mapper _mapper = mapper;
+
+    public async Task<Responsess> Handle(GetProgrammesQuery request,
+                                            CancellationToken cancellationToken)
+    {
+        IReadOnlyCollection<Programme> res = await _programmes.GetAllAsync(cancellationToken);
+        List<ProgrammeResponse> list = _mapper.MapList<ProgrammeResponse>(res);
+        // Returned read-only so callers cannot add to or remove from the mapped list.
+        return Result.Create<IReadOnlyCollection<ProgrammeResponse>>(list.AsReadOnly());
+    }
+}

@@ -1,0 +1,33 @@
+using GallaTor.Domain.Primitives;
+using Mapper = GallaTor.Mapping.IMapper;
+using GallaTor.Mapping;
+using Lordaren.InfraElevage.MajIC.DTOs;
+using Lordaren.InfraElevage.MajIC.Entities;
+using Lordaren.InfraElevage.MajIC.Queries;
+using Lordaren.InfraElevage.MajIC.Repositories;
+using MediatR;
+
+namespace Lordaren.InfraElevage.MajIC.Tables;
+
+using Responsess = Result<IReadOnlyCollection<TableResponse>>;
+
+/// <summary>
+/// Handles GetTablesQuery by returning every table's settings mapped to responses; it has no
+/// failure branch of its own.
+/// </summary>
+internal class GetTablesQueryHandler(ITablesRepository tablesRepository, Mapper mapper)
+    : IRequestHandler<GetTablesQuery, Responsess>
+{
+    private readonly ITablesRepository _tables = tablesRepository;
+    private readonly Mapper _mapper = mapper;
+
+    public async Task<Responsess> Handle(GetTablesQuery request,
+                                            CancellationToken cancellationToken)
+    {
+        IReadOnlyCollection<Table> res = await _tables.GetAllAsync(cancellationToken);
+        List<TableResponse> list = _mapper.MapList<TableResponse>(res);
+        // The list is wrapped read-only so callers cannot alter the returned collection; an empty
+        // repository gives an empty result.
+        return Result.Create<IReadOnlyCollection<TableResponse>>(list.AsReadOnly());
+    }
+}

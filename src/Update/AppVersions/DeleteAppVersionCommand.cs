@@ -1,0 +1,5 @@
+using GallaTor.Domain.Update.StrongIds;
+
+namespace Lordaren.InfraElevage.Update.AppVersions;
+
+public sealed record DeleteAppVersionCommand(AppVersionId Id) : IAppCommand<Result>;

@@ -1,0 +1,3 @@
+namespace Lordaren.InfraElevage.Update;
+
+public sealed record DownloadUpdaterQurey : IAppQuery<Result<FileResult>>;
