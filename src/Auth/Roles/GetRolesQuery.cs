@@ -1,9 +1,6 @@
 using Lordaren.Authentication.DTOs;
 using Lordaren.Authentication.Repositories;
 using GallaTor.Application.Core.Abstractions;
-using GallaTor.Data;
-using GallaTor.Data.Core;
-using GallaTor.Data.Core.Connections;
 using GallaTor.Domain.Authorization.StrongIds;
 using GallaTor.Domain.Entities;
 using GallaTor.Domain.Primitives;
