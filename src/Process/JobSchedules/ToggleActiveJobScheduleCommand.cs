@@ -10,8 +10,6 @@ using GallaTor.Domain.Primitives;
 using GallaTor.Domain.Repositories;
 using GallaTor.Mapping;
 
-using Database.Application.Handlers;
-
 namespace Lordaren.InfraElevage.Process.JobSchedules;
 
 /// <summary>
