@@ -141,6 +141,6 @@ namespace GallaTor.Domain.Errors
     public static class ApplicationErrors
     {
         public static Error ExceptionOccured(Exception exception) =>
-            new("Application.ExceptionOccured", $"{exception.GetType().Name}: {exception.Message}");
+            new("Error.ExceptionOccured", $"{exception.GetType().Name}: {exception.Message}");
     }
 }

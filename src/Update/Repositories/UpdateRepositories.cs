@@ -47,7 +47,6 @@ internal sealed class AppVersionConfiguration : IEntityTypeConfiguration<AppVers
     public void Configure(EntityTypeBuilder<AppVersion> builder)
     {
         builder.HasAudit();
-        builder.HasIndex(v => new { v.ApplicationId, v.Version }).IsUnique();
         builder.HasMany(v => v.Files).WithOne().HasForeignKey(f => f.AppVersionId).OnDelete(DeleteBehavior.Cascade);
         builder.Navigation(v => v.Files).AutoInclude();
     }
