@@ -4,19 +4,27 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Lordaren.InfraElevage.Persistence;
 
+/// <summary>A repository of entities keyed by a strong id: the shared members, and the read and delete by id.</summary>
+internal abstract class Repository<TEntity, TId>(InfraElevageDbContext db) : Repository<TEntity>(db)
+    where TEntity : Entity<TId> where TId : StrongId
+{
+    public virtual Task<TEntity?> GetByIdAsync(TId id, CancellationToken cancellationToken) =>
+        Query.FirstOrDefaultAsync(e => e.Id == id, cancellationToken);
+
+    public async Task<bool> DeleteAsync(TId id, CancellationToken cancellationToken) =>
+        await Db.Set<TEntity>().Where(e => e.Id == id).ExecuteDeleteAsync(cancellationToken) > 0;
+}
+
 /// <summary>
-/// The members every repository shares. Reads are not tracked; each write attaches the entity it is
-/// given (the one read or another under the same id), saves it and forgets it, and answers null when
-/// the save failed.
+/// The members every repository shares, one over a composite key included. Reads are not tracked; each
+/// write attaches the entity it is given (the one read or another under the same id), saves it and
+/// forgets it, and answers null when the save failed.
 /// </summary>
-internal abstract class Repository<TEntity, TId>(InfraElevageDbContext db) where TEntity : Entity<TId> where TId : StrongId
+internal abstract class Repository<TEntity>(InfraElevageDbContext db) where TEntity : class
 {
     protected InfraElevageDbContext Db { get; } = db;
 
     protected IQueryable<TEntity> Query => Db.Set<TEntity>().AsNoTracking();
-
-    public virtual Task<TEntity?> GetByIdAsync(TId id, CancellationToken cancellationToken) =>
-        Query.FirstOrDefaultAsync(e => e.Id == id, cancellationToken);
 
     public async Task<IReadOnlyCollection<TEntity>> GetAllAsync(CancellationToken cancellationToken) =>
         await Query.ToListAsync(cancellationToken);
@@ -53,9 +61,6 @@ internal abstract class Repository<TEntity, TId>(InfraElevageDbContext db) where
         Stamp(entity, userId, Audit.ModifiedBy, Audit.ModifiedAt);
         return SaveAsync(entity, cancellationToken);
     }
-
-    public async Task<bool> DeleteAsync(TId id, CancellationToken cancellationToken) =>
-        await Db.Set<TEntity>().Where(e => e.Id == id).ExecuteDeleteAsync(cancellationToken) > 0;
 
     private void Stamp(TEntity entity, UserId? userId, string byColumn, string atColumn)
     {

@@ -15,7 +15,8 @@ public sealed class Mapper : IMapper
 {
     private readonly TypeAdapterConfig _config = new();
 
-    public Mapper() => _config.Default.ShallowCopyForSameType(true);
+    // Names are matched whatever their case: Mapster would otherwise miss a record parameter such as BDLocale.
+    public Mapper() => _config.Default.ShallowCopyForSameType(true).NameMatchingStrategy(NameMatchingStrategy.IgnoreCase);
 
     public TDestination Map<TDestination>(object source) => source.Adapt<TDestination>(_config);
 

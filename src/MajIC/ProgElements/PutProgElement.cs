@@ -21,8 +21,8 @@ namespace Lordaren.InfraElevage.MajIC.ProgElements;
 /// wire format. UserId is never read from the body and must be set by the caller.
 /// </summary>
 public sealed record PutProgElementCommand(
-    [property: JsonPropertyName(nameof(ProgId))] ProgrammeId ProgId,
-    [property: JsonPropertyName(nameof(ElemId))] ElementId ElemId,
+    [property: JsonPropertyName(nameof(PutProgElementCommand.ProgId))] ProgrammeId ProgId,
+    [property: JsonPropertyName(nameof(PutProgElementCommand.ElemId))] ElementId ElemId,
     [property: JsonIgnore] UserId? UserId
 ) : IAppCommand<Result<ProgElementResponse>>;
 #endregion

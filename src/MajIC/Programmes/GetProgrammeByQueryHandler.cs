@@ -4,7 +4,6 @@ using GallaTor.Mapping;
 using Lordaren.InfraElevage.MajIC.DTOs;
 using Lordaren.InfraElevage.MajIC.Entities;
 using Lordaren.InfraElevage.MajIC.Errors;
-using Lordaren.InfraElevage.MajIC.Queries;
 using Lordaren.InfraElevage.MajIC.Repositories;
 using MediatR;
 

@@ -3,7 +3,6 @@ using Mapper = GallaTor.Mapping.IMapper;
 using GallaTor.Mapping;
 using Lordaren.InfraElevage.MajIC.DTOs;
 using Lordaren.InfraElevage.MajIC.Entities;
-using Lordaren.InfraElevage.MajIC.Queries;
 using Lordaren.InfraElevage.MajIC.Repositories;
 using MediatR;
 
