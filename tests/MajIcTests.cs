@@ -17,12 +17,12 @@ public class MajIcTests : TestHost
 {
     private static readonly UserId User = new(1);
 
-    private async Task<ElementResponse> Element(string titre = "Stocks") =>
+    private async Task<ElementResponse> NewElement(string titre = "Stocks") =>
         (await Send(new CreateElementCommand(new ElementCreateRequest((int)TypePanel.Procedure, titre, 2, 3, "Reload",
             "p_debut", "p_fin", (int)ModeRechargement.Partiel, "BD1", "BD2"), User))).Value;
 
-    private async Task<TableResponse> Table() =>
-        (await Send(new CreateTableCommand(new TableCreateRequest((await Element()).Id.Value, "Lots", null, "p_charge", null,
+    private async Task<TableResponse> NewTable() =>
+        (await Send(new CreateTableCommand(new TableCreateRequest((await NewElement()).Id.Value, "Lots", null, "p_charge", null,
             "LOTS", null, (int)ModeEffacement.Total, "LOCAL"), User))).Value;
 
     [Fact]
@@ -32,7 +32,7 @@ public class MajIcTests : TestHost
             "ignored", ModeRechargement: (int)ModeRechargement.Partiel), User));
         Assert.Equal(new ElementResponse(titre.Value.Id, TypePanel.Titre, "Titre", 1, 1, null, null, null, ModeRechargement.Complet,
             null, null), titre.Value);
-        var element = await Element();
+        var element = await NewElement();
         Assert.Equal(("Reload", "p_debut", "p_fin", ModeRechargement.Partiel, "BD1"),
             (element.Description, element.ProcDebut, element.ProcFin, element.ModeRechargement, element.BDProcDebut));
         Assert.Equal(2, (await Send(new GetElementsQuery())).Value.Count);
@@ -50,7 +50,7 @@ public class MajIcTests : TestHost
     {
         var request = new ElementCreateRequest((int)TypePanel.Titre, "Titre", 1, 1);
         Assert.Equal("User.NoUser", (await Send(new CreateElementCommand(request, null!))).Error.Code);
-        var element = await Element();
+        var element = await NewElement();
         var update = new ElementUpdateRequest("X", 1, 1, null, null, null, 0, null, null);
         Assert.Equal("User.NoUser", (await Send(new UpdateElementCommand(element.Id, update, null!))).Error.Code);
         var unknown = new ElementId(99);
@@ -62,7 +62,7 @@ public class MajIcTests : TestHost
     [Fact]
     public async Task Tables()
     {
-        var table = await Table();
+        var table = await NewTable();
         Assert.Equal(("Lots", "p_charge", ModeEffacement.Total, "LOCAL"),
             (table.TitreTable, table.ProcChargement, table.ModeEffacement, table.BDLocale));
         Assert.Single((await Send(new GetTablesQuery())).Value);
@@ -78,7 +78,7 @@ public class MajIcTests : TestHost
     [Fact]
     public async Task Instructions()
     {
-        var table = await Table();
+        var table = await NewTable();
         var created = await Send(new CreateInstructionCommand(new InstructionCreateRequest(table.Id.Value,
             (int)ConnexionRechargement.Distante, "SELECT 1", 1, true, "35", 30), User));
         var instruction = created.Value;
@@ -113,7 +113,7 @@ public class MajIcTests : TestHost
     {
         var prog = new ProgrammeId(7);
         await Send(new PutProgrammeCommand(prog, new ProgrammeRequest("Matin"), User));
-        var (first, second) = (await Element("A"), await Element("B"));
+        var (first, second) = (await NewElement("A"), await NewElement("B"));
         var link = await Send(new PutProgElementCommand(prog, first.Id, User));
         Assert.Equal(new ProgElementResponse(prog, first.Id), link.Value);
         Assert.Equal(link.Value, (await Send(new PutProgElementCommand(prog, first.Id, User))).Value);
@@ -129,7 +129,7 @@ public class MajIcTests : TestHost
     [Fact]
     public async Task UnknownParentsAreRefused()
     {
-        var (element, prog) = (await Element(), new ProgrammeId(7));
+        var (element, prog) = (await NewElement(), new ProgrammeId(7));
         Assert.Equal("Element.NotFound", (await Send(new CreateTableCommand(new TableCreateRequest(99, "T", null, null, null, null,
             null, 0, null), User))).Error.Code);
         Assert.Equal("Table.NotFound", (await Send(new CreateInstructionCommand(new InstructionCreateRequest(99, 0, "SELECT 1", 1,
