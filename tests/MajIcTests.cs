@@ -146,7 +146,11 @@ public class MajIcTests : TestHost
     {
         var user = (await Send(new CreateUserCommand(new CreateUserRequest("mdupont", "MDU", "Dupont", null, [],
             Password: "pw")))).Value;
+        var editor = (await Send(new CreateUserCommand(new CreateUserRequest("jdoe", "JDO", "Doe", null, [],
+            Password: "pw")))).Value;
         await Send(new PutProgrammeCommand(new ProgrammeId(1), new ProgrammeRequest("Nuit"), user.Id));
+        await Send(new PutProgrammeCommand(new ProgrammeId(1), new ProgrammeRequest("Nuit et jour"), editor.Id));
         Assert.Equal("User.IsUsed", (await Send(new DeleteUserCommand(user.Id))).Error.Code);
+        Assert.Equal("User.IsUsed", (await Send(new DeleteUserCommand(editor.Id))).Error.Code);
     }
 }
