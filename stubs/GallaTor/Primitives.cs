@@ -21,8 +21,6 @@ public class Result
 
     public bool IsSuccess { get; }
 
-    public bool IsFailure => !IsSuccess;
-
     public Error Error { get; }
 
     public static Result Success() => new(true, Error.None);
