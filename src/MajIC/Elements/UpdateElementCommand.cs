@@ -76,7 +76,7 @@ internal class UpdateElementCommandHandler : IAppCommandHandler<UpdateElementCom
         // repository, not the local copy, is what gets mapped below.
         if (result is null)
         {
-            return Result.Failure<ElementResponse>(EntityErrors.SaveError(RepositoryOperations.Update, result, request.ElemId));
+            return Result.Failure<ElementResponse>(EntityErrors.SaveError(RepositoryOperations.Update, element, request.ElemId));
         }
 
         // Résultat

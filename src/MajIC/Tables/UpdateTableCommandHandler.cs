@@ -61,7 +61,7 @@ internal class UpdateTableCommandHandler(ITablesRepository tablesRepository, IMa
         {
             // Reached only when the repository returns no entity after an update, which is
             // reported as a save error for this table id.
-            return Result.Failure<TableResponse>(EntityErrors.SaveError(RepositoryOperations.Update, entity, request.TableId));
+            return Result.Failure<TableResponse>(EntityErrors.SaveError(RepositoryOperations.Update, res, request.TableId));
         }
 
         TableResponse ret = _mapper.Map<TableResponse>(entity);

@@ -33,7 +33,7 @@ internal class PutJobTypeCommandHandler
             var result = await jobTypesRepository.InsertGetEntityWithPkAsync(newJobType, cancellationToken);
 
             if (result is null)
-                return Result.Failure<JobTypeResponse>(EntityErrors.SaveError<JobType>(RepositoryOperations.Insert, result));
+                return Result.Failure<JobTypeResponse>(EntityErrors.SaveError<JobType>(RepositoryOperations.Insert, newJobType));
 
             return mapper.Map<JobTypeResponse>(result);
         }
@@ -43,7 +43,7 @@ internal class PutJobTypeCommandHandler
         var updateJob = await jobTypesRepository.UpdateGetEntityAsync(newJobType, cancellationToken);
 
         if (updateJob is null)
-            return Result.Failure<JobTypeResponse>(EntityErrors.SaveError<JobType>(RepositoryOperations.Update, updateJob, request.Id));
+            return Result.Failure<JobTypeResponse>(EntityErrors.SaveError<JobType>(RepositoryOperations.Update, newJobType, request.Id));
 
         return mapper.Map<JobTypeResponse>(updateJob);
     }

@@ -50,7 +50,7 @@ internal class FinishJobCommandHandler : IAppCommandHandler<FinishJobCommand, Re
         // A null from the update is reported as a save error against the requested id, and no
         // mapping is attempted.
         return jobResult is null
-            ? (Result<JobResponse>)Result.Failure<JobResponse>(EntityErrors.SaveError(RepositoryOperations.Finish, jobResult, request.JobId))
+            ? (Result<JobResponse>)Result.Failure<JobResponse>(EntityErrors.SaveError(RepositoryOperations.Finish, job, request.JobId))
             : (Result<JobResponse>)_mapper.Map<JobResponse>(jobResult);
     }
 }

@@ -23,7 +23,7 @@ internal class DeleteAppVersionCommandHandler : IAppCommandHandler<DeleteAppVers
         var success = await appVersionRepository.DeleteAsync(request.Id, cancellationToken);
         if (success == false)
         {
-            return Result.Failure(EntityErrors.SaveError(RepositoryOperations.Save, appVersion, request.Id));
+            return Result.Failure(EntityErrors.SaveError(RepositoryOperations.Delete, appVersion, request.Id));
         }
 
         return Result.Success();
