@@ -14,19 +14,19 @@ namespace Lordaren.InfraElevage.Process.Jobs;
 /// </summary>
 internal class FinishJobCommandHandler : IAppCommandHandler<FinishJobCommand, Result<JobResponse>>
 {
-    private IJobsRepository _dbContext;
+    private IJobsRepository _jobsRepository;
     private IMapper _mapper;
     public FinishJobCommandHandler(IJobsRepository jobsRepository,
                                    IMapper mapper)
     {
-        _dbContext = jobsRepository;
+        _jobsRepository = jobsRepository;
         _mapper = mapper;
     }
     public async Task<Result<JobResponse>> Handle(FinishJobCommand request,
                                                                 CancellationToken cancellationToken)
     {
         JobFinishRequest data = request.Data;
-        var job = await _dbContext.GetByIdAsync(request.JobId, cancellationToken);
+        var job = await _jobsRepository.GetByIdAsync(request.JobId, cancellationToken);
         if (job is null)
         {
             return Result.Failure<JobResponse>(ProcessErrors.Job.NotFound(request.JobId));
@@ -46,11 +46,11 @@ internal class FinishJobCommandHandler : IAppCommandHandler<FinishJobCommand, Re
         // passed.
         job.Finish(data.JobResultCode, data.ResultMessage);
 
-        var jobResult = await _dbContext.UpdateGetEntityAsync(job, cancellationToken);
+        var jobResult = await _jobsRepository.UpdateGetEntityAsync(job, cancellationToken);
         // A null from the update is reported as a save error against the requested id, and no
         // mapping is attempted.
         return jobResult is null
-            ? (Result<JobResponse>)Result.Failure<JobResponse>(EntityErrors.SaveError(RepositoryOperations.Finish, job, request.JobId))
-            : (Result<JobResponse>)_mapper.Map<JobResponse>(jobResult);
+            ? Result.Failure<JobResponse>(EntityErrors.SaveError(RepositoryOperations.Finish, job, request.JobId))
+            : _mapper.Map<JobResponse>(jobResult);
     }
 }

@@ -11,21 +11,21 @@ namespace Lordaren.InfraElevage.Process.Jobs;
 /// </summary>
 internal class GetJobByIdQueryHandler : IAppQueryHandler<GetJobByIdQuery, Result<JobResponse>>
 {
-    private IJobsRepository _dbContext;
+    private IJobsRepository _jobsRepository;
     private IMapper _mapper;
     public GetJobByIdQueryHandler(IJobsRepository jobsRepository, IMapper mapper)
     {
-        _dbContext = jobsRepository;
+        _jobsRepository = jobsRepository;
         _mapper = mapper;
     }
 
     public async Task<Result<JobResponse>> Handle(GetJobByIdQuery request,
                                                   CancellationToken cancellationToken)
     {
-        var entity = await _dbContext.GetByIdAsync(request.JobId, cancellationToken);
+        var entity = await _jobsRepository.GetByIdAsync(request.JobId, cancellationToken);
         // A missing job gives a not-found failure carrying the requested id, never a null success.
         return entity is null
-            ? (Result<JobResponse>)Result.Failure<JobResponse>(ProcessErrors.Job.NotFound(request.JobId))
-            : (Result<JobResponse>)_mapper.Map<JobResponse>(entity);
+            ? Result.Failure<JobResponse>(ProcessErrors.Job.NotFound(request.JobId))
+            : _mapper.Map<JobResponse>(entity);
     }
 }

@@ -12,22 +12,22 @@ namespace Lordaren.InfraElevage.Process.Jobs;
 /// </summary>
 internal class GetJobViewByIdQueryHandler : IAppQueryHandler<GetJobViewByIdQuery, Result<JobViewResponse>>
 {
-    private IJobViewsRepository _dbContext;
+    private IJobViewsRepository _jobViewsRepository;
     private IMapper _mapper;
     public GetJobViewByIdQueryHandler(IJobViewsRepository jobViewsRepository, IMapper mapper)
     {
-        _dbContext = jobViewsRepository;
+        _jobViewsRepository = jobViewsRepository;
         _mapper = mapper;
     }
 
     public async Task<Result<JobViewResponse>> Handle(GetJobViewByIdQuery request,
                                                   CancellationToken cancellationToken)
     {
-        var entity = await _dbContext.GetByIdAsync(request.JobId, cancellationToken);
+        var entity = await _jobViewsRepository.GetByIdAsync(request.JobId, cancellationToken);
         // A missing view reuses the job not-found error, so callers see the same failure as for a
         // plain job lookup.
         return entity is null
-            ? (Result<JobViewResponse>)Result.Failure<JobViewResponse>(ProcessErrors.Job.NotFound(request.JobId))
-            : (Result<JobViewResponse>)_mapper.Map<JobViewResponse>(entity);
+            ? Result.Failure<JobViewResponse>(ProcessErrors.Job.NotFound(request.JobId))
+            : _mapper.Map<JobViewResponse>(entity);
     }
 }

@@ -10,11 +10,11 @@ namespace Lordaren.InfraElevage.Process.Jobs;
 /// </summary>
 internal class GetJobsFromStatusQueryHandler : IAppQueryHandler<GetJobsFromStatusQuery, Result<IReadOnlyCollection<JobResponse>>>
 {
-    private IJobsRepository _dbContext;
+    private IJobsRepository _jobsRepository;
     private IMapper _mapper;
     public GetJobsFromStatusQueryHandler(IJobsRepository jobsRepository, IMapper mapper)
     {
-        _dbContext = jobsRepository;
+        _jobsRepository = jobsRepository;
         _mapper = mapper;
     }
     public async Task<Result<IReadOnlyCollection<JobResponse>>> Handle(GetJobsFromStatusQuery request,
@@ -22,9 +22,9 @@ internal class GetJobsFromStatusQueryHandler : IAppQueryHandler<GetJobsFromStatu
     {
         // How the date bounds the set is decided by the repository; this handler only passes it
         // through.
-        var entities = await _dbContext.GetAllFromStatusAsync(request.Status, request.From, cancellationToken);
+        var entities = await _jobsRepository.GetAllFromStatusAsync(request.Status, request.From, cancellationToken);
         var list = _mapper.MapList<JobResponse>(entities);
         // Always succeeds; no matches give an empty collection, not a failure.
-        return Result.Create((IReadOnlyCollection<JobResponse>)list.AsReadOnly());
+        return Result.Create(list.AsReadOnly());
     }
 }

@@ -10,20 +10,20 @@ namespace Lordaren.InfraElevage.Process.Jobs;
 /// </summary>
 internal class GetJobsQueryHandler : IAppQueryHandler<GetJobsQuery, Result<IReadOnlyCollection<JobResponse>>>
 {
-    private IJobsRepository _dbContext;
+    private IJobsRepository _jobsRepository;
     private IMapper _mapper;
     public GetJobsQueryHandler(IJobsRepository jobsRepository, IMapper mapper)
     {
-        _dbContext = jobsRepository;
+        _jobsRepository = jobsRepository;
         _mapper = mapper;
     }
 
     public async Task<Result<IReadOnlyCollection<JobResponse>>> Handle(GetJobsQuery request,
                                                           CancellationToken cancellationToken)
     {
-        var entities = await _dbContext.GetAllAsync(cancellationToken);
+        var entities = await _jobsRepository.GetAllAsync(cancellationToken);
         var list = _mapper.MapList<JobResponse>(entities);
         // Always succeeds; an empty store gives an empty collection.
-        return Result.Create((IReadOnlyCollection<JobResponse>)list.AsReadOnly());
+        return Result.Create(list.AsReadOnly());
     }
 }

@@ -10,19 +10,19 @@ namespace Lordaren.InfraElevage.Process.Jobs;
 /// </summary>
 internal class GetJobsStaleQueryHandler : IAppQueryHandler<GetJobsStaleQuery, Result<IReadOnlyCollection<JobResponse>>>
 {
-    private IJobsRepository _dbContext;
+    private IJobsRepository _jobsRepository;
     private IMapper _mapper;
     public GetJobsStaleQueryHandler(IJobsRepository jobsRepository, IMapper mapper)
     {
-        _dbContext = jobsRepository;
+        _jobsRepository = jobsRepository;
         _mapper = mapper;
     }
     public async Task<Result<IReadOnlyCollection<JobResponse>>> Handle(GetJobsStaleQuery request,
                                                           CancellationToken cancellationToken)
     {
-        var entities = await _dbContext.GetAllStaleJobsAsync(request.RunnerId, cancellationToken);
+        var entities = await _jobsRepository.GetAllStaleJobsAsync(request.RunnerId, cancellationToken);
         var list = _mapper.MapList<JobResponse>(entities);
         // Always succeeds; a runner with no stale jobs gives an empty collection.
-        return Result.Create((IReadOnlyCollection<JobResponse>)list.AsReadOnly());
+        return Result.Create(list.AsReadOnly());
     }
 }
