@@ -21,8 +21,6 @@ internal class GetInstructionsQueryHandler(IInstructionsRepository instructionsR
 	{
 		var instructions = await _instructionsRepository.GetAllAsync(cancellationToken);
 		var response = _mapper.MapList<InstructionResponse>(instructions);
-		// The cast keeps the result typed as the read-only interface that the handler signature
-		// declares.
-		return Result.Create((IReadOnlyCollection<InstructionResponse>)response.AsReadOnly());
+		return Result.Create(response.AsReadOnly());
 	}
 }

@@ -9,16 +9,14 @@ using MediatR;
 
 namespace Lordaren.InfraElevage.MajIC.Programmes;
 
-using Responsess = Result;
-
-public sealed record DeleteProgrammeCommand(ProgrammeId ProgId) : IAppCommand<Responsess>;
+public sealed record DeleteProgrammeCommand(ProgrammeId ProgId) : IAppCommand<Result>;
 
 /// <summary>
 /// Deletes a programme after confirming it exists, so an unknown id gives NotFound rather than a
 /// save error.
 /// </summary>
 internal class DeleteProgrammeCommandHandler(IProgrammesRepository programmesRepository)
-    : IAppCommandHandler<DeleteProgrammeCommand, Responsess>
+    : IAppCommandHandler<DeleteProgrammeCommand, Result>
 {
     private readonly IProgrammesRepository _programmes = programmesRepository;
 

@@ -8,21 +8,21 @@ using MediatR;
 
 namespace Lordaren.InfraElevage.MajIC.Programmes;
 
-using Responsess = Result<IReadOnlyCollection<ProgrammeResponse>>;
+using Responses = Result<IReadOnlyCollection<ProgrammeResponse>>;
 
-public record GetProgrammesQuery() : IRequest<Responsess>;
+public record GetProgrammesQuery() : IRequest<Responses>;
 
 /// <summary>
 /// Lists all programmes mapped to responses; an empty repository gives an empty, read-only
 /// collection rather than a failure.
 /// </summary>
 internal class GetProgrammesQueryHandler(IProgrammesRepository programmesRepository, Mapper mapper)
-    : IRequestHandler<GetProgrammesQuery, Responsess>
+    : IRequestHandler<GetProgrammesQuery, Responses>
 {
     private readonly IProgrammesRepository _programmes = programmesRepository;
     private readonly Mapper _mapper = mapper;
 
-    public async Task<Responsess> Handle(GetProgrammesQuery request,
+    public async Task<Responses> Handle(GetProgrammesQuery request,
                                             CancellationToken cancellationToken)
     {
         IReadOnlyCollection<Programme> res = await _programmes.GetAllAsync(cancellationToken);

@@ -8,19 +8,19 @@ using MediatR;
 
 namespace Lordaren.InfraElevage.MajIC.Tables;
 
-using Responsess = Result<IReadOnlyCollection<TableResponse>>;
+using Responses = Result<IReadOnlyCollection<TableResponse>>;
 
 /// <summary>
 /// Handles GetTablesQuery by returning every table's settings mapped to responses; it has no
 /// failure branch of its own.
 /// </summary>
 internal class GetTablesQueryHandler(ITablesRepository tablesRepository, Mapper mapper)
-    : IRequestHandler<GetTablesQuery, Responsess>
+    : IRequestHandler<GetTablesQuery, Responses>
 {
     private readonly ITablesRepository _tables = tablesRepository;
     private readonly Mapper _mapper = mapper;
 
-    public async Task<Responsess> Handle(GetTablesQuery request,
+    public async Task<Responses> Handle(GetTablesQuery request,
                                             CancellationToken cancellationToken)
     {
         IReadOnlyCollection<Table> res = await _tables.GetAllAsync(cancellationToken);

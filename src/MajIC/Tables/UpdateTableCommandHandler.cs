@@ -12,17 +12,17 @@ using MediatR;
 
 namespace Lordaren.InfraElevage.MajIC.Tables;
 
-using Responsess = Result<TableResponse>;
+using Responses = Result<TableResponse>;
 /// <summary>
 /// UserId is nullable here, but the handler refuses the command when it is null.
 /// </summary>
 public sealed record UpdateTableCommand(StrongIds.TableId TableId,
                                         TableUpdateRequest Data,
                                         GallaTor.Domain.Authorization.StrongIds.UserId? UserId
-                                       ) : IAppCommand<Responsess>;
+                                       ) : IAppCommand<Responses>;
 
 internal class UpdateTableCommandHandler(ITablesRepository tablesRepository, IMapper mapper)
-    : IAppCommandHandler<UpdateTableCommand, Responsess>
+    : IAppCommandHandler<UpdateTableCommand, Responses>
 {
     private readonly ITablesRepository _tables = tablesRepository;
     private readonly IMapper _mapper = mapper;
