@@ -29,16 +29,16 @@ internal class GetRessourcesQueryHandler : IAppQueryHandler<GetRessourcesQuery, 
 		// than an empty list or an error.
 		if (request.ApplicationId.HasValue == true)
 		{
-			ApplicationId applicationId = new ApplicationId(value: request.ApplicationId!.Value);
+			ApplicationId applicationId = new ApplicationId(value: request.ApplicationId.Value);
 			var entities = await _repRessource.GetAllByApplicationAsync(applicationId: applicationId, cancellationToken: cancellationToken);
 			var ressources = _mapper.MapList<RessourceResponse>(source: entities);
 			// An application with no resources still yields a successful result holding an empty
 			// collection.
 			return Result.Create(value: ressources.AsReadOnly());
 		}
-		var entities1 = await _repRessource.GetAllAsync(cancellationToken: cancellationToken);
-		var ressources1 = _mapper.MapList<RessourceResponse>(source: entities1);
-		return Result.Create(value: ressources1.AsReadOnly());
+		var allEntities = await _repRessource.GetAllAsync(cancellationToken: cancellationToken);
+		var allRessources = _mapper.MapList<RessourceResponse>(source: allEntities);
+		return Result.Create(value: allRessources.AsReadOnly());
 		
 
 

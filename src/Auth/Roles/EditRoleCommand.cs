@@ -73,15 +73,15 @@ public class EditRoleCommandHandler : IAppCommandHandler<EditRoleCommand, Result
 		role.Update(appId, data.Code, data.Description);
 
 		// Sauvegarder les modifications
-		var RoleUpdate = await _roleRepository.UpdateGetEntityAsync(role, cancellationToken);
+		var updatedRole = await _roleRepository.UpdateGetEntityAsync(role, cancellationToken);
 
 		// A null from UpdateGetEntityAsync is treated as a failed save and reported as an Update
 		// error for this role.
-		if (RoleUpdate == null)
+		if (updatedRole == null)
 		{
 			return Result.Failure<RoleResponse>(EntityErrors.SaveError(GallaTor.Domain.Repositories.RepositoryOperations.Update, role, request.Id));
 		}
 
-		return Result.Success(_mapper.Map<RoleResponse>(RoleUpdate));
+		return Result.Success(_mapper.Map<RoleResponse>(updatedRole));
 	}
 }

@@ -80,17 +80,17 @@ public class UpdateUserCommandHandler : IAppCommandHandler<UpdateUserCommand, Re
 			data.Roles);
 
 		// Sauvegarder les modifications
-		var UserUpdate = await _userRepository.UpdateGetEntityAsync(user, cancellationToken);
+		var updatedUser = await _userRepository.UpdateGetEntityAsync(user, cancellationToken);
 
 		// A null from UpdateGetEntityAsync is treated as a failed save, reported as an Update
 		// error carrying the in-memory user and its Id.
-		if (UserUpdate == null)
+		if (updatedUser == null)
 		{
 			return Result.Failure<UserResponse>(EntityErrors.SaveError(GallaTor.Domain.Repositories.RepositoryOperations.Update, user, request.Id));
 		}
 
 		// The response is mapped from the entity returned by the repository, not from the local
 		// user, so it reflects what the save returned.
-		return Result.Success(_mapper.Map<UserResponse>(UserUpdate));
+		return Result.Success(_mapper.Map<UserResponse>(updatedUser));
 	}
 }

@@ -34,13 +34,13 @@ internal class GetElementsQueryHandler
     public async Task<Result<IReadOnlyCollection<ElementResponse>>> Handle(GetElementsQuery request, CancellationToken cancellationToken)
     {
         //On récupère les éléments
-        IReadOnlyCollection<Element> cnxs = await _elementsRepository.GetAllAsync( cancellationToken);
+        IReadOnlyCollection<Element> elements = await _elementsRepository.GetAllAsync( cancellationToken);
 
         //On mappe
-        List<ElementResponse> vls = _mapper.MapList<ElementResponse>(cnxs);
+        List<ElementResponse> responses = _mapper.MapList<ElementResponse>(elements);
 
         // An empty repository yields a successful result holding an empty collection, not a
         // failure; the list is wrapped read-only so callers cannot alter it.
-        return Result.Create<IReadOnlyCollection<ElementResponse>>(vls.AsReadOnly());
+        return Result.Create<IReadOnlyCollection<ElementResponse>>(responses.AsReadOnly());
     }
 }

@@ -47,7 +47,7 @@ internal class PutProgElementCommandHandler : IAppCommandHandler<PutProgElementC
     {
         // The composite key is built once so every lookup below uses the same programme and
         // element pair.
-        ProgElementId Id = new(request.ProgId, request.ElemId);
+        ProgElementId id = new(request.ProgId, request.ElemId);
         UserId? userId = request.UserId;
 
         // The user check comes before any repository call, so an anonymous request never touches
@@ -57,25 +57,25 @@ internal class PutProgElementCommandHandler : IAppCommandHandler<PutProgElementC
 
         // Both parents are checked first so a missing programme or element gives a specific
         // not-found error instead of a failed insert.
-        Programme? pro = await _programmeRepository.GetByIdAsync(Id.ProgId, cancellationToken);
+        Programme? pro = await _programmeRepository.GetByIdAsync(id.ProgId, cancellationToken);
         if (pro is null)
-            return Result.Failure<ProgElementResponse>(MajIcErrors.Programme.NotFound(Id.ProgId));
+            return Result.Failure<ProgElementResponse>(MajIcErrors.Programme.NotFound(id.ProgId));
 
-        Element? elem = await _elementsRepository.GetByIdAsync(Id.ElemId, cancellationToken);
+        Element? elem = await _elementsRepository.GetByIdAsync(id.ElemId, cancellationToken);
         if (elem is null)
-            return Result.Failure<ProgElementResponse>(MajIcErrors.Element.NotFound(Id.ElemId));
+            return Result.Failure<ProgElementResponse>(MajIcErrors.Element.NotFound(id.ElemId));
 
-        ProgElement? progElem = await _progElementsRepository.GetByIdAsync(Id, cancellationToken);
+        ProgElement? progElem = await _progElementsRepository.GetByIdAsync(id, cancellationToken);
 
         if (progElem is null)
         {
             // Create new
-            ProgElement newProgElem = ProgElement.Create(Id.ProgId, Id.ElemId);
+            ProgElement newProgElem = ProgElement.Create(id.ProgId, id.ElemId);
             // The insert returns the stored entity with its key; null here means the save failed.
-            ProgElement? nPael = await _progElementsRepository.InsertGetEntityWithPkAsync(newProgElem, userId, cancellationToken);
-            if (nPael is null)
+            ProgElement? insertedProgElem = await _progElementsRepository.InsertGetEntityWithPkAsync(newProgElem, userId, cancellationToken);
+            if (insertedProgElem is null)
                 return Result.Failure<ProgElementResponse>(EntityErrors.SaveError(RepositoryOperations.Save, newProgElem));
-            progElem = nPael;
+            progElem = insertedProgElem;
         }
 
         return Result.Success(_mapper.Map<ProgElementResponse>(progElem));

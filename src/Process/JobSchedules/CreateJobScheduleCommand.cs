@@ -82,8 +82,8 @@ internal class CreateJobScheduleCommandHandler : IAppCommandHandler<CreateJobSch
         // A null from the insert is reported as an insert save error on the entity that was sent.
         if (saved is null) return Result.Failure<JobScheduleResponse>(EntityErrors.SaveError(RepositoryOperations.Insert, newJobSchedule));
 
-        var newAccountResponse = _mapper.Map<JobScheduleResponse>(saved);
+        var response = _mapper.Map<JobScheduleResponse>(saved);
 
-        return Result.Success(newAccountResponse);
+        return Result.Success(response);
     }
 }

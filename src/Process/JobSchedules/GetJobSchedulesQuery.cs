@@ -31,15 +31,15 @@ internal class GetJobSchedulesQueryHandler : IRequestHandler<GetJobSchedulesQuer
         CancellationToken cancellationToken
         )
     {
-        IReadOnlyCollection<Entities.JobSchedule> ja;
+        IReadOnlyCollection<Entities.JobSchedule> jobSchedules;
 
         // Only a value present in Active selects the filtered repository call; null never filters.
         if (request.Active.HasValue)
-            ja = await _jobSchedulesRepository.GetAllByActiveAsync(request.Active.Value, cancellationToken);
+            jobSchedules = await _jobSchedulesRepository.GetAllByActiveAsync(request.Active.Value, cancellationToken);
         else
-            ja = await _jobSchedulesRepository.GetAllAsync(cancellationToken);
+            jobSchedules = await _jobSchedulesRepository.GetAllAsync(cancellationToken);
 
-        var response = _mapper.MapList<JobScheduleResponse>(ja);
+        var response = _mapper.MapList<JobScheduleResponse>(jobSchedules);
         // An empty store or filter yields an empty, successful read-only collection rather than a
         // failure.
         return Result.Create<IReadOnlyCollection<JobScheduleResponse>>(response.AsReadOnly());

@@ -28,8 +28,8 @@ internal class GetJobTypeInfosQueryHandler : IRequestHandler<GetJobTypeInfosQuer
         CancellationToken cancellationToken
         )
     {
-        var ti = await _repository.GetAllAsync(cancellationToken);
-        var response = _mapper.MapList<JobTypeInfoResponse>(ti);
+        var jobTypeInfos = await _repository.GetAllAsync(cancellationToken);
+        var response = _mapper.MapList<JobTypeInfoResponse>(jobTypeInfos);
         // The list is wrapped read-only so callers of the result cannot add or remove entries.
         return Result.Create<IReadOnlyCollection<JobTypeInfoResponse>>(response.AsReadOnly());
     }

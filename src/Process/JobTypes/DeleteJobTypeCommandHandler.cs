@@ -17,10 +17,10 @@ internal class DeleteJobTypeCommandHandler
 {
     public async Task<Result> Handle(DeleteJobTypeCommand request, CancellationToken cancellationToken)
     {
-        var job = await jobTypesRepository.GetByIdAsync(request.Id, cancellationToken);
+        var jobType = await jobTypesRepository.GetByIdAsync(request.Id, cancellationToken);
 
         // Checked before the usage test, so a missing id reports not found rather than in use.
-        if (job is null) return Result.Failure(ProcessErrors.JobType.NotFound(request.Id));
+        if (jobType is null) return Result.Failure(ProcessErrors.JobType.NotFound(request.Id));
 
         // A job type that is still in use is refused, and the repository delete is never reached.
         if (await jobTypesRepository.IsUsedAsync(request.Id, cancellationToken))
@@ -30,6 +30,6 @@ internal class DeleteJobTypeCommandHandler
 
         // The repository delete reports only true or false; false becomes a save error naming the
         // loaded entity and its id.
-        return result ? Result.Success() : Result.Failure(EntityErrors.SaveError<JobType>(RepositoryOperations.Delete, job, request.Id));
+        return result ? Result.Success() : Result.Failure(EntityErrors.SaveError<JobType>(RepositoryOperations.Delete, jobType, request.Id));
     }
 }

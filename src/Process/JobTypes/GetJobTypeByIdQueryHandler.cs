@@ -19,12 +19,12 @@ internal class GetJobTypeByIdQueryHandler
 {
     public async Task<Result<JobTypeResponse>> Handle(GetJobTypeByIdQuery request, CancellationToken cancellationToken)
     {
-        var job = await jobTypesRepository.GetByIdAsync(request.JobTypeId, cancellationToken);
+        var jobType = await jobTypesRepository.GetByIdAsync(request.JobTypeId, cancellationToken);
 
         // A missing id becomes a failure result rather than a null response.
-        if (job is null) return Result.Failure<JobTypeResponse>(ProcessErrors.JobType.NotFound(request.JobTypeId));
+        if (jobType is null) return Result.Failure<JobTypeResponse>(ProcessErrors.JobType.NotFound(request.JobTypeId));
 
-        var response = mapper.Map<JobTypeResponse>(job);
+        var response = mapper.Map<JobTypeResponse>(jobType);
 
         // The mapped response is returned directly as the success value.
         return response;

@@ -25,10 +25,10 @@ internal class PutJobTypeCommandHandler
         // from the request.
         var newJobType = JobType.Create(request.Id, data.Priority, data.Name, data.Description);
 
-        var job = await jobTypesRepository.GetByIdAsync(request.Id, cancellationToken);
+        var jobType = await jobTypesRepository.GetByIdAsync(request.Id, cancellationToken);
 
         // No job type has this id yet, so this path inserts it under the requested id.
-        if (job is null)
+        if (jobType is null)
         {
             var result = await jobTypesRepository.InsertGetEntityWithPkAsync(newJobType, cancellationToken);
 
@@ -38,13 +38,13 @@ internal class PutJobTypeCommandHandler
             return mapper.Map<JobTypeResponse>(result);
         }
 
-        // The existing row is replaced in full with the new values; the loaded job is used only to
+        // The existing row is replaced in full with the new values; the loaded job type is used only to
         // choose this path.
-        var updateJob = await jobTypesRepository.UpdateGetEntityAsync(newJobType, cancellationToken);
+        var updatedJobType = await jobTypesRepository.UpdateGetEntityAsync(newJobType, cancellationToken);
 
-        if (updateJob is null)
+        if (updatedJobType is null)
             return Result.Failure<JobTypeResponse>(EntityErrors.SaveError<JobType>(RepositoryOperations.Update, newJobType, request.Id));
 
-        return mapper.Map<JobTypeResponse>(updateJob);
+        return mapper.Map<JobTypeResponse>(updatedJobType);
     }
 }
