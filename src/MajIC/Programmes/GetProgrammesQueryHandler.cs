@@ -1,5 +1,4 @@
 using GallaTor.Domain.Primitives;
-using Mapper = GallaTor.Mapping.IMapper;
 using GallaTor.Mapping;
 using Lordaren.InfraElevage.MajIC.DTOs;
 using Lordaren.InfraElevage.MajIC.Entities;
@@ -16,17 +15,17 @@ public record GetProgrammesQuery() : IRequest<Responses>;
 /// Lists all programmes mapped to responses; an empty repository gives an empty, read-only
 /// collection rather than a failure.
 /// </summary>
-internal class GetProgrammesQueryHandler(IProgrammesRepository programmesRepository, Mapper mapper)
+internal class GetProgrammesQueryHandler(IProgrammesRepository programmesRepository, IMapper mapper)
     : IRequestHandler<GetProgrammesQuery, Responses>
 {
     private readonly IProgrammesRepository _programmes = programmesRepository;
-    private readonly Mapper _mapper = mapper;
+    private readonly IMapper _mapper = mapper;
 
     public async Task<Responses> Handle(GetProgrammesQuery request,
                                             CancellationToken cancellationToken)
     {
-        IReadOnlyCollection<Programme> res = await _programmes.GetAllAsync(cancellationToken);
-        List<ProgrammeResponse> list = _mapper.MapList<ProgrammeResponse>(res);
+        IReadOnlyCollection<Programme> programmes = await _programmes.GetAllAsync(cancellationToken);
+        List<ProgrammeResponse> list = _mapper.MapList<ProgrammeResponse>(programmes);
         // Returned read-only so callers cannot add to or remove from the mapped list.
         return Result.Create<IReadOnlyCollection<ProgrammeResponse>>(list.AsReadOnly());
     }
