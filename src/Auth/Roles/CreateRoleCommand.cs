@@ -62,9 +62,9 @@ public class CreateRoleCommandHandler : IAppCommandHandler<CreateRoleCommand, Re
 		// ApplicationId, Code and Description only.
 		Role newRole = Role.Create(appId, data.Code, data.Description);
 
-		Role? objRole = await _roleRepository.InsertGetEntityAsync(newRole, cancellationToken);
+		Role? insertedRole = await _roleRepository.InsertGetEntityAsync(newRole, cancellationToken);
 
-		if (objRole is null)
+		if (insertedRole is null)
 		{
 			// A null insert result becomes an Insert save error; no Id is passed because the role
 			// has none to report.
@@ -73,6 +73,6 @@ public class CreateRoleCommandHandler : IAppCommandHandler<CreateRoleCommand, Re
 
 		// Returned directly without Result.Success, so this relies on an implicit conversion from
 		// RoleResponse to Result.
-		return _mapper.Map<RoleResponse>(objRole);
+		return _mapper.Map<RoleResponse>(insertedRole);
 	}
 }

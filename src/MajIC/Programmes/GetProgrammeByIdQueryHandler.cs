@@ -26,13 +26,13 @@ internal class GetProgrammeByIdQueryHandler(IProgrammesRepository programmesRepo
     public async Task<Responses> Handle(GetProgrammeByIdQuery request,
                                         CancellationToken cancellationToken)
     {
-        Programme? res = await _programmes.GetByIdAsync(request.ProgId, cancellationToken);
-        if (res == null)
+        Programme? programme = await _programmes.GetByIdAsync(request.ProgId, cancellationToken);
+        if (programme == null)
         {
             return Result.Failure<ProgrammeResponse>(MajIcErrors.Programme.NotFound(request.ProgId));
         }
 
         // The mapped response converts implicitly into a successful result.
-        return _mapper.Map<ProgrammeResponse>(res);
+        return _mapper.Map<ProgrammeResponse>(programme);
     }
 }

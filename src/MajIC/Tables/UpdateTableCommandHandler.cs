@@ -42,29 +42,28 @@ internal class UpdateTableCommandHandler(ITablesRepository tablesRepository, IMa
 
         // The table must exist before its settings can change; an unknown id fails with NotFound
         // and nothing is saved.
-        Table? res = await _tables.GetByIdAsync(request.TableId, cancellationToken);
-        if (res == null)
+        Table? table = await _tables.GetByIdAsync(request.TableId, cancellationToken);
+        if (table == null)
         {
             return Result.Failure<TableResponse>(MajIcErrors.Table.NotFound(request.TableId));
         }
 
         // ModeEffacement is force-unwrapped with the null-forgiving operator and cast to the
         // entity enum, so this call expects the request to carry a value.
-        res.UpdateParametrage(data.TitreTable, data.ProcDebut,
+        table.UpdateParametrage(data.TitreTable, data.ProcDebut,
                               data.ProcChargement, data.CondEffacement, data.NomTableLocale, data.ProcFin,
                               (Entities.ModeEffacement)data.ModeEffacement!,
                               data.BDLocale);
         // Saving is attributed to the current user, and the entity returned by the repository, not
         // the in-memory one, is what gets mapped back.
-        Table? entity = await _tables.UpdateGetEntityAsync(res, userId, cancellationToken);
+        Table? entity = await _tables.UpdateGetEntityAsync(table, userId, cancellationToken);
         if (entity == null)
         {
             // Reached only when the repository returns no entity after an update, which is
             // reported as a save error for this table id.
-            return Result.Failure<TableResponse>(EntityErrors.SaveError(RepositoryOperations.Update, res, request.TableId));
+            return Result.Failure<TableResponse>(EntityErrors.SaveError(RepositoryOperations.Update, table, request.TableId));
         }
 
-        TableResponse ret = _mapper.Map<TableResponse>(entity);
-        return ret;
+        return _mapper.Map<TableResponse>(entity);
     }
 }
